@@ -1,0 +1,6 @@
+namespace Launcher.Models
+{
+    public class ServerSelectionModel
+    {
+    }
+}
