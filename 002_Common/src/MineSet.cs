@@ -1,0 +1,9 @@
+namespace Common
+{
+    /// <summary>
+    /// The kind of mine a MineSpot draws its stones from.
+    /// </summary>
+    public class MineSet
+    {
+    }
+}
