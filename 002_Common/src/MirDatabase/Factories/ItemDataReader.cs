@@ -282,7 +282,7 @@ public class ItemDataReader : IPacketFactory<ItemData>
         writer.Write(data.Reflect);
         writer.Write(data.HpDrainRate);
         writer.Write((short) data.Unique);
-        writer.Write(data.RandomStatsId);
+        writer.Write((byte) data.RandomStatsId);
         writer.Write(data.CanFastRun);
         writer.Write(data.CanAwakening);
         // A null tooltip writes only false and reads back as "".

@@ -214,6 +214,8 @@ namespace Common.MirDatabase.Factories
             writer.Write((byte)data.RefinedValue);
             writer.Write(data.RefineAdded);
             writer.Write(data.WeddingRing.ToByteArray());
+            writer.Write(data.ExpiryDate.HasValue);
+            if (data.ExpiryDate.HasValue) new ExpireInfo { ExpiryDate = data.ExpiryDate.Value }.Save(writer);
 
             // Presence flag first, then the rental body only when present.
             writer.Write(data.RentalInformation != null);
