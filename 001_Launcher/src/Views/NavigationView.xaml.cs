@@ -1,9 +1,11 @@
 using System.ComponentModel;
+
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Launcher.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     [DesignTimeVisible(false)]
     public partial class NavigationView : ContentView
     {

@@ -14,26 +14,27 @@ using Compression.XZ;
 using Newtonsoft.Json;
 using PatcherLib;
 using SevenZip;
+using Launcher.Services.Updater;
 
-namespace Launcher.Services.Updater
+namespace UriPatcher
 {
+    public class ProgressData
+    {
+        public UpdateInformation UpdateInformation { get; set; }
+        public long CompletedBytes { get; set; }
+        public long CurrentBytes { get; set; }
+        public FileInformation CurrentFile { get; set; }
+        public string Speed { get; set; }
+        public double TotalSpeed { get; set; }
+        public double TimeRemaining { get; set; }
+        public int DownloadedFileCount { get; set; }
+        public string CurrentTask { get; set; }
+        public string CurrentFileName { get; set; }
+        public double CurrentFilePercentage { get; set; }
+    }
+
     public class UriPatcher : IPatcher
     {
-        public class ProgressData
-        {
-            public UpdateInformation UpdateInformation { get; set; }
-            public long CompletedBytes { get; set; }
-            public long CurrentBytes { get; set; }
-            public FileInformation CurrentFile { get; set; }
-            public string Speed { get; set; }
-            public double TotalSpeed { get; set; }
-            public double TimeRemaining { get; set; }
-            public int DownloadedFileCount { get; set; }
-            public string CurrentTask { get; set; }
-            public string CurrentFileName { get; set; }
-            public double CurrentFilePercentage { get; set; }
-        }
-
         public class InstallDirectoryException : Exception
         {
             public string Path { get; set; }

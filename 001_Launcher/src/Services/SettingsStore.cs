@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Launcher.Models;
+using Newtonsoft.Json;
+
+namespace Launcher.Services
+{
+    /// <summary>
+    /// Keeps the SettingsModel as JSON in the user's application-data folder.
+    /// </summary>
+    public class SettingsStore : ISettings
+    {
+        private static string FilePath => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher", "settings.json");
+
+        public bool Save(SettingsModel settingsModel)
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(settingsModel, Formatting.Indented));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public SettingsModel Load()
+        {
+            if (!File.Exists(FilePath))
+                return new SettingsModel();
+
+            return JsonConvert.DeserializeObject<SettingsModel>(File.ReadAllText(FilePath)) ?? new SettingsModel();
+        }
+    }
+}

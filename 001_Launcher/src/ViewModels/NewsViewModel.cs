@@ -1,0 +1,10 @@
+namespace Launcher.ViewModels
+{
+    public class NewsViewModel : BaseViewModel
+    {
+        public NewsViewModel()
+        {
+            Title = "News";
+        }
+    }
+}

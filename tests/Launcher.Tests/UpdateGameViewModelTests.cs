@@ -1,0 +1,162 @@
+using System.IO;
+using System.Linq;
+using Launcher.Models;
+using Launcher.Services.Updater;
+using Launcher.ViewModels;
+using PatchHost;
+using Xunit;
+
+namespace Launcher.Tests
+{
+    public class UpdateGameViewModelTests
+    {
+        private static readonly string[] GameFiles = { "Data/One.dat", "Data/Two.dat", "Game.exe" };
+
+        private static PatchServer StartGameHost(string serverFolder)
+        {
+            for (var i = 0; i < GameFiles.Length; i++)
+                TestHost.WriteFile(serverFolder, GameFiles[i], 300_000, i);
+            var source = LauncherConfig.Load().GamePatchSource;
+            var server = new PatchServer(serverFolder, new System.Uri(source.PatchHostUrl).Port, source.PatchFileName);
+            server.Start();
+            return server;
+        }
+
+        private static void AssertSameFiles(string serverFolder, string clientFolder)
+        {
+            foreach (var name in GameFiles)
+                Assert.Equal(File.ReadAllBytes(Path.Combine(serverFolder, name)), File.ReadAllBytes(Path.Combine(clientFolder, name)));
+        }
+
+        private static UpdateGameViewModel NewViewModel(string clientFolder)
+        {
+            TestHost.UseSettings(new SettingsModel { InstallationDirectory = clientFolder });
+            return new UpdateGameViewModel();
+        }
+
+        private static void Check(UpdateGameViewModel viewModel)
+        {
+            viewModel.GetCheckResultString = null;
+            viewModel.CheckForUpdateCommand.Execute(null);
+            TestHost.Until(() => viewModel.GetCheckResultString != null);
+        }
+
+        private static void Update(UpdateGameViewModel viewModel)
+        {
+            viewModel.UpdateCommand.Execute(null);
+            TestHost.Until(() => !viewModel.IsUpdating);
+        }
+
+        [Fact]
+        public void CheckThenUpdateBringsEveryFileAndTheManifest()
+        {
+            var serverFolder = TestHost.NewFolder();
+            var clientFolder = TestHost.NewFolder();
+            using var server = StartGameHost(serverFolder);
+            var viewModel = NewViewModel(clientFolder);
+
+            Check(viewModel);
+            Assert.True(viewModel.UpdateIsAvailable);
+            Assert.Equal("An update is available.", viewModel.GetCheckResultString);
+
+            Update(viewModel);
+            AssertSameFiles(serverFolder, clientFolder);
+            Assert.True(File.Exists(Path.Combine(clientFolder, "manifest.json")));
+            Assert.Equal("100.00%", viewModel.ProgressTotalPercentage);
+            Assert.Equal("0.00 MB", viewModel.RemainingMBytes);
+            Assert.False(viewModel.UpdateIsAvailable);
+
+            Check(viewModel);
+            Assert.False(viewModel.UpdateIsAvailable);
+            Assert.Equal("The game is up to date.", viewModel.GetCheckResultString);
+        }
+
+        [Fact]
+        public void PausedUpdateLaterCompletesWithoutFetchingDoneFilesAgain()
+        {
+            var serverFolder = TestHost.NewFolder();
+            var clientFolder = TestHost.NewFolder();
+            using var server = StartGameHost(serverFolder);
+            var viewModel = NewViewModel(clientFolder);
+            Check(viewModel);
+
+            string firstJob = null;
+            var paused = false;
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (paused || e.PropertyName != nameof(viewModel.CurrentJob) || viewModel.CurrentJob == null) return;
+                firstJob ??= viewModel.CurrentJob;
+                if (paused = viewModel.CurrentJob != firstJob)
+                    viewModel.CancelUpdateCommand.Execute(null);
+            };
+            Update(viewModel);
+            Assert.Equal("Update paused.", viewModel.CurrentTask);
+            var done = Path.Combine(clientFolder, firstJob);
+            var doneWritten = File.GetLastWriteTimeUtc(done);
+            Assert.Single(GameFiles, name => File.Exists(Path.Combine(clientFolder, name)));
+
+            Update(viewModel);
+            AssertSameFiles(serverFolder, clientFolder);
+            Assert.Equal(doneWritten, File.GetLastWriteTimeUtc(done));
+        }
+
+        [Fact]
+        public void MissingFolderShowsItsError()
+        {
+            var viewModel = NewViewModel(Path.Combine(TestHost.NewFolder(), "missing"));
+
+            Check(viewModel);
+
+            Assert.False(viewModel.UpdateIsAvailable);
+            Assert.Contains("Install directory does not exist", viewModel.GetCheckResultString);
+        }
+
+        [Fact]
+        public void VerifyMessageRebuildsTheManifestFromTheFolder()
+        {
+            var serverFolder = TestHost.NewFolder();
+            var clientFolder = TestHost.NewFolder();
+            using var server = StartGameHost(serverFolder);
+            var viewModel = NewViewModel(clientFolder);
+            Check(viewModel);
+            Update(viewModel);
+            var manifest = Path.Combine(clientFolder, "manifest.json");
+            var before = File.ReadAllText(manifest);
+            File.WriteAllText(Path.Combine(clientFolder, "Game.exe"), "changed");
+
+            new SettingsViewModel().VerifyPhoenixCommand.Execute(null);
+
+            TestHost.Until(() => File.Exists(manifest) && File.ReadAllText(manifest) != before);
+            Assert.Contains("\"Size\":7", File.ReadAllText(manifest));
+        }
+
+        [Fact]
+        public void LauncherUpdaterFillsUpdateTemp()
+        {
+            var serverFolder = TestHost.NewFolder();
+            TestHost.WriteFile(serverFolder, "Launcher.dll", 1000, 7);
+            using var server = new PatchServer(serverFolder, 0);
+            server.Start();
+            var updateTemp = Path.Combine(System.AppContext.BaseDirectory, "updateTemp");
+            var updater = new LauncherUpdater(new LauncherUpdater.Settings { PatchHostUrl = server.Url, PatchFileName = server.PatchListName }, _ => { });
+            try
+            {
+                Assert.True(updater.CheckAndReturnIfUpdateAvailable().Result);
+                updater.StartUpdating(default).Wait();
+
+                Assert.Equal(File.ReadAllBytes(Path.Combine(serverFolder, "Launcher.dll")), File.ReadAllBytes(Path.Combine(updateTemp, "Launcher.dll")));
+                Assert.True(File.Exists(Path.Combine(updateTemp, "manifest.json")));
+            }
+            finally
+            {
+                Directory.Delete(updateTemp, true);
+            }
+        }
+
+        [Fact]
+        public void ItemDetailTakesItsTitleFromItsItem()
+        {
+            Assert.Equal("Sword", new ItemDetailViewModel(new Item { Text = "Sword" }).Title);
+        }
+    }
+}
