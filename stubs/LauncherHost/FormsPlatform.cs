@@ -100,7 +100,8 @@ namespace LauncherHost
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
             => Http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() =>
+            new FolderStore(Path.Combine(Path.GetTempPath(), "LauncherHost-store"));
 
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[open] {uri}");
 
@@ -109,6 +110,33 @@ namespace LauncherHost
         private class SystemResources : ISystemResourcesProvider
         {
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        /// <summary>
+        /// The application's storage (Forms keeps its image cache there), in a folder.
+        /// </summary>
+        private class FolderStore : IIsolatedStorageFile
+        {
+            private readonly string _root;
+
+            public FolderStore(string root) => _root = root;
+
+            private string Full(string path) => Path.Combine(_root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) =>
+                Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+                OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         private class QueueTicker : Ticker
