@@ -22,6 +22,11 @@ namespace Launcher
         public App()
         {
             DependencyService.Register<ISettings, SettingsStore>();
+            DependencyService.Register<IEncryptionService, EncryptionService>();
+            DependencyService.Register<IEncryptedStore, EncryptedStore>();
+            DependencyService.Register<IBrowserLoopback, BrowserLoopback>();
+            DependencyService.RegisterSingleton<ILoginManager>(new LoginManager(() => DependencyService.Get<IBrowserLoopback>()));
+            DependencyService.RegisterSingleton<ILoginManagerLegacy>(new LoginManager(() => DependencyService.Get<IBrowserCEF>()));
 
             InitializeComponent();
             MainPage = new MainPage();

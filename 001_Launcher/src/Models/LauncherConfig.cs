@@ -16,6 +16,7 @@ namespace Launcher.Models
         public string ClientId { get; set; }
         public string Scope { get; set; }
         public int LoopbackPort { get; set; }
+        public string EmbeddedRedirectUri { get; set; }
 
         public static LauncherConfig Load()
         {
