@@ -27,6 +27,8 @@ namespace LauncherHost
             DependencyService.Register<IOpenUri, ShowUri>();
             DependencyService.Register<IRestartApp, RestartApp>();
             DependencyService.Register<IManageProcesses, ManageProcesses>();
+            DependencyService.Register<ILaunchBrowser, SystemBrowser>();
+            DependencyService.Register<IBrowserCEF, EmbeddedBrowser>();
         }
 
         public static void StartApp()
