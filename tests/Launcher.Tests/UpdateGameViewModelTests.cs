@@ -1,5 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Text;
+using Compression.PatchInformation;
+using Compression.SevenZip;
+using Newtonsoft.Json;
 using Launcher.Models;
 using Launcher.Services.Updater;
 using Launcher.ViewModels;
@@ -98,6 +102,25 @@ namespace Launcher.Tests
             Update(viewModel);
             AssertSameFiles(serverFolder, clientFolder);
             Assert.Equal(doneWritten, File.GetLastWriteTimeUtc(done));
+        }
+
+        [Fact]
+        public void PatchListNamingAFileOutsideTheFolderIsRefused()
+        {
+            var clientFolder = TestHost.NewFolder();
+            using var server = StartGameHost(TestHost.NewFolder());
+            var list = Path.Combine(server.PublishFolder, server.PatchListName);
+            var manifest = JsonConvert.DeserializeObject<PatchManifest>(Encoding.UTF8.GetString(new SevenZipExtract(File.ReadAllBytes(list)).ExtractAsync(default).Result.ToArray()));
+            manifest.FileList.Values.First().FilePathAndNameLocal = "../escaped.dat";
+            File.Delete(list);
+            new WriteStreamToArchive(list).Write(new MemoryStream(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(manifest))), "PatchList.json");
+            var viewModel = NewViewModel(clientFolder);
+            Check(viewModel);
+
+            Update(viewModel);
+
+            Assert.Equal("File path '../escaped.dat' is outside the install directory.", viewModel.CurrentTask);
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(clientFolder), "escaped.dat*"));
         }
 
         [Fact]
