@@ -77,7 +77,7 @@ namespace LauncherHost
             }
             Directory.Delete(updateTemp, true);
             Console.WriteLine("[update] the launcher was updated; restarting");
-            Host.StartApp();
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(Host.StartApp);
         }
     }
 }
