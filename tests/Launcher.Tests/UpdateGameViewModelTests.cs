@@ -144,13 +144,12 @@ namespace Launcher.Tests
             Check(viewModel);
             Update(viewModel);
             var manifest = Path.Combine(clientFolder, "manifest.json");
-            var before = File.ReadAllText(manifest);
             File.WriteAllText(Path.Combine(clientFolder, "Game.exe"), "changed");
 
             new SettingsViewModel().VerifyPhoenixCommand.Execute(null);
 
-            TestHost.Until(() => File.Exists(manifest) && File.ReadAllText(manifest) != before);
-            Assert.Contains("\"Size\":7", File.ReadAllText(manifest));
+            // The patcher holds the file to itself while it writes it.
+            TestHost.Until(() => { try { return File.ReadAllText(manifest).Contains("\"Game.exe\",\"Compressed\":7,\"Size\":7"); } catch (IOException) { return false; } });
         }
 
         [Fact]
