@@ -92,7 +92,7 @@ namespace Launcher.Tests
             Assert.True(next.LogoutEnabled);
             Assert.Equal("Ada", next.Username);
             Assert.Equal(first.Token, next.Token);
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher");
+            var folder = Path.GetDirectoryName(SettingsStore.DataPath("store.json"));
             foreach (var file in Directory.GetFiles(folder))
                 Assert.DoesNotContain(first.Token, File.ReadAllText(file));
         }

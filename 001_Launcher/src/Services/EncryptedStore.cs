@@ -14,8 +14,7 @@ namespace Launcher.Services
     {
         private readonly IEncryptionService _encryption = DependencyService.Get<IEncryptionService>();
 
-        private static string FilePath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher", "store.json");
+        private static string FilePath => SettingsStore.DataPath("store.json");
 
         public void Store(string value, string key)
         {

@@ -11,8 +11,7 @@ namespace Launcher.Services
     /// </summary>
     public class EncryptionService : IEncryptionService
     {
-        private static string KeyPath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher", "store.key");
+        private static string KeyPath => SettingsStore.DataPath("store.key");
 
         public string Encrypt(string text)
         {

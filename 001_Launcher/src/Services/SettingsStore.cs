@@ -10,8 +10,13 @@ namespace Launcher.Services
     /// </summary>
     public class SettingsStore : ISettings
     {
-        private static string FilePath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher", "settings.json");
+        private static string FilePath => DataPath("settings.json");
+
+        /// <summary>
+        /// Where the launcher keeps a file of its own: the user's application-data folder.
+        /// </summary>
+        public static string DataPath(string fileName) => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Launcher", fileName);
 
         public bool Save(SettingsModel settingsModel)
         {
