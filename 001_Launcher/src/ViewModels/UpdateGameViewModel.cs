@@ -17,6 +17,7 @@ namespace Launcher.ViewModels
     public class UpdateGameViewModel : BaseViewModel
     {
         private IGameUpdater _gameUpdater;
+        private string _clientDirectory;
         private CancellationTokenSource _cancellation;
 
         private bool _updateIsAvailable;
@@ -78,6 +79,11 @@ namespace Launcher.ViewModels
 
         private void CreateUpdater(string clientDirectory)
         {
+            // A Save that keeps the folder keeps its updater; a new one would check and verify again.
+            if (_gameUpdater != null && clientDirectory == _clientDirectory)
+                return;
+
+            _clientDirectory = clientDirectory;
             var source = LauncherConfig.Load().GamePatchSource;
             _gameUpdater = new GameUpdater(new GameUpdater.Settings
             {
