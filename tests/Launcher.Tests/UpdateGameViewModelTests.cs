@@ -75,8 +75,10 @@ namespace Launcher.Tests
             Assert.Equal("The game is up to date.", viewModel.GetCheckResultString);
         }
 
-        [Fact]
-        public void PausedUpdateLaterCompletesWithoutFetchingDoneFilesAgain()
+        [Theory]
+        [InlineData("Downloading file...")]
+        [InlineData("Extracting file...")]
+        public void PausedUpdateLaterCompletesWithoutFetchingDoneFilesAgain(string pauseInTask)
         {
             var serverFolder = TestHost.NewFolder();
             var clientFolder = TestHost.NewFolder();
@@ -84,20 +86,22 @@ namespace Launcher.Tests
             var viewModel = NewViewModel(clientFolder);
             Check(viewModel);
 
+            // Pauses in the second file, as its download or its extraction starts.
             string firstJob = null;
             var paused = false;
             viewModel.PropertyChanged += (sender, e) =>
             {
-                if (paused || e.PropertyName != nameof(viewModel.CurrentJob) || viewModel.CurrentJob == null) return;
+                if (paused || viewModel.CurrentJob == null) return;
                 firstJob ??= viewModel.CurrentJob;
-                if (paused = viewModel.CurrentJob != firstJob)
+                if (paused = viewModel.CurrentJob != firstJob && viewModel.CurrentTask == pauseInTask)
                     viewModel.CancelUpdateCommand.Execute(null);
             };
             Update(viewModel);
             Assert.Equal("Update paused.", viewModel.CurrentTask);
             var done = Path.Combine(clientFolder, firstJob);
             var doneWritten = File.GetLastWriteTimeUtc(done);
-            Assert.Single(GameFiles, name => File.Exists(Path.Combine(clientFolder, name)));
+            Assert.Equal(new[] { firstJob }, GameFiles.Where(name => File.Exists(Path.Combine(clientFolder, name))
+                && File.ReadAllBytes(Path.Combine(clientFolder, name)).SequenceEqual(File.ReadAllBytes(Path.Combine(serverFolder, name)))));
 
             Update(viewModel);
             AssertSameFiles(serverFolder, clientFolder);

@@ -435,11 +435,11 @@ namespace UriPatcher
                         FireProgressEvent();
                     };
 
-                    client.OnDownloadCompleted += async (completedStream) =>
+                    client.OnDownloadCompleted += (completedStream) =>
                     {
                         //Check if file is still compressed, if it is decompress it...
                         var decompressDataFeed = (FileStream) completedStream;
-                        await OnFileStreamDownloadComplete(fileName, info, fileNameLocal, decompressDataFeed, cancellationToken);
+                        OnFileStreamDownloadComplete(fileName, info, fileNameLocal, decompressDataFeed, cancellationToken).GetAwaiter().GetResult();
                     };
 
                     _stopwatch = Stopwatch.StartNew();
