@@ -2,7 +2,8 @@
 // 127.0.0.1 that signs in its one account without a form. It serves discovery, authorize (straight
 // back to the redirect with a code), token (code with its PKCE S256 verifier, or a refresh token),
 // userinfo, end_session (which ends every token it gave) and an empty jwks. The id_token is
-// unsigned (alg none).
+// unsigned (alg none). Given a file, it keeps the access and refresh tokens it gave there, so that
+// they outlive its own restarts.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,15 +25,23 @@ namespace IdentityServer
         private readonly ConcurrentDictionary<string, NameValueCollection> _codes = new ConcurrentDictionary<string, NameValueCollection>();
         private readonly ConcurrentDictionary<string, string> _accessTokens = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<string, string> _refreshTokens = new ConcurrentDictionary<string, string>();
+        private readonly string _tokenFile;
 
         /// <summary>The issuer: http://127.0.0.1:PORT, with no trailing '/'.</summary>
         public string Authority { get; }
 
-        public IdentityProvider(int port, string sub, string name, string email)
+        public IdentityProvider(int port, string sub, string name, string email, string tokenFile = null)
         {
             Authority = $"http://127.0.0.1:{port}";
             _account = new Dictionary<string, string> { ["sub"] = sub, ["name"] = name, ["email"] = email };
             _listener.Prefixes.Add(Authority + "/");
+            _tokenFile = tokenFile;
+            if (tokenFile != null && File.Exists(tokenFile))
+            {
+                var saved = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(tokenFile));
+                foreach (var pair in saved["access"]) _accessTokens[pair.Key] = pair.Value;
+                foreach (var pair in saved["refresh"]) _refreshTokens[pair.Key] = pair.Value;
+            }
         }
 
         public void Start()
@@ -106,6 +115,7 @@ namespace IdentityServer
                     case "/connect/endsession":
                         _accessTokens.Clear();
                         _refreshTokens.Clear();
+                        SaveTokens();
                         if (string.IsNullOrEmpty(query["post_logout_redirect_uri"]))
                             Page(response, "Signed out.");
                         else
@@ -161,7 +171,16 @@ namespace IdentityServer
                 _refreshTokens[refreshToken] = clientId;
                 tokens["refresh_token"] = refreshToken;
             }
+            SaveTokens();
             Json(response, 200, tokens);
+        }
+
+        private void SaveTokens()
+        {
+            if (_tokenFile == null)
+                return;
+            lock (_accessTokens)
+                File.WriteAllText(_tokenFile, JsonSerializer.Serialize(new { access = _accessTokens, refresh = _refreshTokens }));
         }
 
         private string IdToken(string clientId)
