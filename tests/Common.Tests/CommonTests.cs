@@ -294,4 +294,24 @@ public class CommonTests
         Assert.True(template.NeedIdentify);
         Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
     }
+
+    [Fact]
+    public void OwnedItem_ReadsVersion40WithItsTemplate_AndSavesAgain()
+    {
+        var stream = new MemoryStream();
+        var w = new BinaryWriter(stream);
+        w.Write(Guid.NewGuid().ToByteArray());
+        OldTemplate(40, ItemType.Ring).BaseStream.CopyTo(stream);
+        w.Write(new byte[4 + 4 + 11 + 16 + 1 + 10]); // durability, count; AC to luck; soul bound id, flags; strong to poison attack
+        w.Write(0); // no slots
+        w.Write(7u); // gem count; no awake before version 41
+        w.Write(new byte[5]); // increase damage to leech
+        w.Flush();
+        stream.Position = 0;
+
+        var item = Items.FromReader(new BinaryReader(stream), 40);
+
+        Assert.Equal((stream.Length, 7u), (stream.Position, item.GemCount));
+        Assert.Equal(7u, RoundTrip(Items, item.Clone(Tpl())).GemCount);
+    }
 }

@@ -322,6 +322,8 @@ namespace Common.MirDatabase
                 RefinedValue = RefinedValue,
                 RefineAdded = RefineAdded,
                 ExpiryDate = ExpiryDate,
+                WeddingRing = WeddingRing,
+                BuybackExpiryDate = BuybackExpiryDate,
                 RentalInformation = RentalInformation,
                 Description = Description
             };

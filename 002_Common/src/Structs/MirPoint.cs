@@ -4,7 +4,7 @@ namespace Common.Structs
 {
     public class MirPoint
     {
-        public static readonly MirPoint Empty;
+        public static readonly MirPoint Empty = new MirPoint();
 
         public ushort X { get; set; }
         public ushort Y { get; set; }

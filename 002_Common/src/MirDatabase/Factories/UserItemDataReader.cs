@@ -21,9 +21,10 @@ namespace Common.MirDatabase.Factories
         public UserItem FromReader(BinaryReader reader, int version = int.MaxValue, int customVersion = int.MaxValue)
         {
             var id = new Guid(reader.ReadBytes(16));
-            // The full template is read to consume its bytes, but only its Id is kept, so the
-            // returned UserItem has a null BaseItem. A null template reads as Guid.Empty.
-            var baseItemId = _itemReader.FromReader(reader)?.Id ?? Guid.Empty;
+            // The full template is read, in the same version's layout, to consume its bytes, but
+            // only its Id is kept, so the returned UserItem has a null BaseItem. A null template
+            // reads as Guid.Empty.
+            var baseItemId = _itemReader.FromReader(reader, version, customVersion)?.Id ?? Guid.Empty;
             var currentDura = reader.ReadUInt16();
             var maxDura = reader.ReadUInt16();
             var count = reader.ReadUInt32();
@@ -82,7 +83,7 @@ namespace Common.MirDatabase.Factories
 
             var gemCount = version >= 39 ? reader.ReadUInt32() : 0;
 
-            var awake = version >= 41 ? new Awake(reader) : null;
+            var awake = version >= 41 ? new Awake(reader) : new Awake();
 
             var refinedValue = (RefinedValue)(version >= 57 ? reader.ReadByte() : 0);
 
@@ -208,7 +209,7 @@ namespace Common.MirDatabase.Factories
 
             writer.Write(data.GemCount);
 
-            // Awake must not be null here; an item read with a version below 41 has a null Awake.
+            // Awake must not be null here; an item read with a version below 41 has an empty Awake.
             data.Awake.Save(writer);
 
             writer.Write((byte)data.RefinedValue);
