@@ -40,7 +40,9 @@ namespace Launcher
                 var updater = new LauncherUpdater(new LauncherUpdater.Settings
                 {
                     PatchHostUrl = source.PatchHostUrl,
-                    PatchFileName = source.PatchFileName
+                    PatchFileName = source.PatchFileName,
+                    UserName = source.UserName,
+                    Password = source.Password
                 }, progress => { });
 
                 GameModel.LauncherUpdateAvailable = await updater.CheckAndReturnIfUpdateAvailable();

@@ -76,14 +76,24 @@ namespace Launcher.Tests
         }
 
         [Theory]
-        [InlineData("Downloading file...")]
-        [InlineData("Extracting file...")]
-        public void PausedUpdateLaterCompletesWithoutFetchingDoneFilesAgain(string pauseInTask)
+        [InlineData("Downloading file...", false)]
+        [InlineData("Extracting file...", false)]
+        [InlineData("Downloading file...", true)]
+        public void PausedUpdateLaterCompletesWithoutFetchingDoneFilesAgain(string pauseInTask, bool overAnOlderVersion)
         {
             var serverFolder = TestHost.NewFolder();
             var clientFolder = TestHost.NewFolder();
             using var server = StartGameHost(serverFolder);
             var viewModel = NewViewModel(clientFolder);
+            if (overAnOlderVersion)
+            {
+                Check(viewModel);
+                Update(viewModel);
+                for (var i = 0; i < GameFiles.Length; i++)
+                    TestHost.WriteFile(serverFolder, GameFiles[i], 300_000, i + 10);
+                server.Publish();
+                viewModel = NewViewModel(clientFolder);
+            }
             Check(viewModel);
 
             // Pauses in the second file, as its download or its extraction starts.

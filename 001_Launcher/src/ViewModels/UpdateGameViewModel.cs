@@ -89,6 +89,8 @@ namespace Launcher.ViewModels
             {
                 PatchHostUrl = source.PatchHostUrl,
                 PatchFileName = source.PatchFileName,
+                UserName = source.UserName,
+                Password = source.Password,
                 ClientDirectory = clientDirectory
             }, OnProgress);
         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Serilog;
 using UriPatcher;
 
 namespace Launcher.Services.Updater
@@ -13,6 +14,7 @@ namespace Launcher.Services.Updater
     {
         private readonly Settings _settings;
         private readonly IPatcher _patcher;
+        private readonly Task _initialization;
 
         public GameUpdater(Settings settings, System.Action<ProgressData> onProgress)
         {
@@ -20,7 +22,9 @@ namespace Launcher.Services.Updater
             var patchSource = new PatchSource
             {
                 PatchFileName = _settings.PatchFileName,
-                PatchHostUrl = _settings.PatchHostUrl
+                PatchHostUrl = _settings.PatchHostUrl,
+                UserName = _settings.UserName,
+                Password = _settings.Password
             };
             // Only the primary source is supplied; the fallback list is always empty.
             var fallbackPatchSources = new List<PatchSource>();
@@ -36,8 +40,13 @@ namespace Launcher.Services.Updater
             };
 
             // Runs after the handler is attached, so any progress raised during initialization
-            // still reaches onProgress.
-            _patcher.Initialize();
+            // still reaches onProgress. Each call waits for it first; a failure is logged, and the
+            // call meets the same fault again.
+            _initialization = _patcher.Initialize().ContinueWith(task =>
+            {
+                if (task.IsFaulted)
+                    Log.Error(task.Exception, "Updater initialization failed");
+            });
         }
 
         public bool IsUpdateAvailable()
@@ -47,17 +56,20 @@ namespace Launcher.Services.Updater
 
         public async Task<bool> CheckAndReturnIfUpdateAvailable()
         {
+            await _initialization;
             return await _patcher.CheckAndReturnIfUpdateAvailable();
         }
 
-        public Task StartUpdating(CancellationToken cancellationToken)
+        public async Task StartUpdating(CancellationToken cancellationToken)
         {
-            return _patcher.StartUpdating(cancellationToken);
+            await _initialization;
+            await _patcher.StartUpdating(cancellationToken);
         }
 
-        public Task Verify(CancellationToken cancellationToken)
+        public async Task Verify(CancellationToken cancellationToken)
         {
-            return _patcher.Verify(cancellationToken);
+            await _initialization;
+            await _patcher.Verify(cancellationToken);
         }
 
         public class Settings
@@ -66,6 +78,8 @@ namespace Launcher.Services.Updater
             public string PatchHostVanillaUrl { get; set; }
             public string PatchFileName { get; set; }
             public string PatchFileNameVanilla { get; set; }
+            public string UserName { get; set; }
+            public string Password { get; set; }
             public string ClientDirectory { get; set; }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using Serilog;
 using UriPatcher;
 
 namespace Launcher.Services.Updater
@@ -16,6 +17,7 @@ namespace Launcher.Services.Updater
         private readonly Settings _settings;
         private readonly IPatcher _patcher;
         private readonly string _directory;
+        private readonly Task _initialization;
 
         /// <summary>
         /// onProgress must be non-null, or the first progress event throws NullReferenceException.
@@ -26,7 +28,9 @@ namespace Launcher.Services.Updater
             var patchSource = new PatchSource
             {
                 PatchFileName = _settings.PatchFileName,
-                PatchHostUrl = _settings.PatchHostUrl
+                PatchHostUrl = _settings.PatchHostUrl,
+                UserName = _settings.UserName,
+                Password = _settings.Password
             };
             var fallbackPatchSources = new List<PatchSource>();
 
@@ -42,8 +46,13 @@ namespace Launcher.Services.Updater
             };
 
             // Runs after the handler is attached, so progress raised during initialization reaches
-            // onProgress.
-            _patcher.Initialize();
+            // onProgress. Each call waits for it first; a failure is logged, and the call meets the
+            // same fault again.
+            _initialization = _patcher.Initialize().ContinueWith(task =>
+            {
+                if (task.IsFaulted)
+                    Log.Error(task.Exception, "Updater initialization failed");
+            });
         }
 
         public bool IsUpdateAvailable()
@@ -53,23 +62,28 @@ namespace Launcher.Services.Updater
 
         public async Task<bool> CheckAndReturnIfUpdateAvailable()
         {
+            await _initialization;
             return await _patcher.CheckAndReturnIfUpdateAvailable();
         }
 
         public async Task StartUpdating(CancellationToken cancellationToken)
         {
+            await _initialization;
             await _patcher.StartUpdating(cancellationToken);
         }
 
-        public Task Verify(CancellationToken cancellationToken)
+        public async Task Verify(CancellationToken cancellationToken)
         {
-            return _patcher.Verify(cancellationToken);
+            await _initialization;
+            await _patcher.Verify(cancellationToken);
         }
 
         public class Settings
         {
             public string PatchHostUrl { get; set; }
             public string PatchFileName { get; set; }
+            public string UserName { get; set; }
+            public string Password { get; set; }
         }
     }
 }

@@ -131,7 +131,7 @@ namespace UriPatcher
 
             try
             {
-                var listFileData = DownloadPListFile(fileName, host);
+                var listFileData = DownloadPListFile(fileName, host, patchSource);
 
                 if (listFileData == null)
                 {
@@ -279,7 +279,7 @@ namespace UriPatcher
             }
             catch (EndOfStreamException e)
             {
-                throw new Exception("End of stream found. Host is likely using a pre version 1.1.0.0 patch system");
+                throw new Exception("End of stream found. Host is likely using a pre version 1.1.0.0 patch system", e);
             }
 
         }
@@ -583,7 +583,8 @@ namespace UriPatcher
                         }
                         else
                         {
-                            manifest.FileList[fileInformation.Value.FilePathAndNameLocal] = fileInformation.Value;
+                            // A file completed in this run keeps its new entry.
+                            continue;
                         }
                     }
                 }
@@ -603,13 +604,13 @@ namespace UriPatcher
         /// Patch list is a .7z or .xz file.
         /// </summary>
         /// <returns>The byte data of the file.</returns>
-        private byte[] DownloadPListFile(string fileName, string host)
+        private byte[] DownloadPListFile(string fileName, string host, PatchSource patchSource)
         {
             fileName = fileName.Replace("\\", "/");
 
             using (var client = new WebClient())
             {
-                var netCredentials = new NetworkCredential("username", "mypass");
+                var netCredentials = new NetworkCredential(patchSource.UserName, patchSource.Password);
                 client.Credentials = netCredentials;
 
                 var listFileData = client.DownloadData(host + fileName);

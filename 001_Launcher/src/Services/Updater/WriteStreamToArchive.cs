@@ -27,10 +27,10 @@ namespace Launcher.Services.Updater
             compressor.DefaultItemName = fileName;
 
 
-            FileStream archiveStream = new FileStream(_archivePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
-            compressor.CompressStream(stream, archiveStream);
-
-            archiveStream.Close();
+            using (FileStream archiveStream = new FileStream(_archivePath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            {
+                compressor.CompressStream(stream, archiveStream);
+            }
         }
 
         public void Write(Stream stream, string fileName)
