@@ -86,9 +86,14 @@ namespace Launcher.Tests
             var first = StartApp();
             Click(first.OnLoginClicked, first, true);
             TestHost.Until(() => SavedToken() == first.Token);
+            bool? restoredOffMainThread = null;
+            MessagingCenter.Subscribe<AccountViewModel>(this, AccountViewModel.Events.LoggedIn, _ => restoredOffMainThread = Device.IsInvokeRequired);
 
             var next = Restart();
 
+            TestHost.Until(() => restoredOffMainThread != null);
+            MessagingCenter.Unsubscribe<AccountViewModel>(this, AccountViewModel.Events.LoggedIn);
+            Assert.False(restoredOffMainThread);
             Assert.True(next.LogoutEnabled);
             Assert.Equal("Ada", next.Username);
             Assert.Equal(first.Token, next.Token);

@@ -114,6 +114,17 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void SavedManualResolutionIsShownAndKeptBySave()
+        {
+            var view = StartSettings(new SettingsModel { Resolution = 1440 });
+
+            Press(view, "Save");
+
+            Assert.Equal("1440", Find<Entry>(view, 1).Text);
+            Assert.Equal(1440, new SettingsStore().Load().Resolution);
+        }
+
+        [Fact]
         public void DiscardRestoresTheSavedSettings()
         {
             var view = StartSettings(new SettingsModel { Resolution = 1920, Borderless = true });

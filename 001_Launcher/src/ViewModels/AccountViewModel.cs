@@ -179,9 +179,9 @@ namespace Launcher.ViewModels
                 var result = await _loginManager.Login();
                 // Only failures that carry a message are reported, and a cancelled sign-in stays
                 // silent.
-                if (!result.Success && !string.IsNullOrWhiteSpace(result.ErrorMessage))
+                if (!result.Success)
                 {
-                    if (!result.ErrorMessage.Equals("A task has been cancelled"))
+                    if (!string.IsNullOrWhiteSpace(result.ErrorMessage) && !result.ErrorMessage.Equals("A task has been cancelled"))
                     {
                         DependencyService.Get<IErrorMessage>().ShowError("Login Error: " + result.ErrorMessage);
                     }
@@ -218,9 +218,9 @@ namespace Launcher.ViewModels
 
             var capturedToken = GetSavedAccountToken();
             // ContinueWith runs whether the restore succeeds, fails or is cancelled, so the screen
-            // is refreshed either way.
+            // is refreshed either way, on the main thread.
             _loginManager.LoginWithToken(capturedToken).ContinueWith(task => {
-                UpdateLoginInfo();
+                Device.BeginInvokeOnMainThread(UpdateLoginInfo);
             });
         }
 

@@ -220,11 +220,12 @@ namespace Launcher.ViewModels
 
             //Attempt to locate the resolution value in our resolutions list and set the picker to it, otherwise enable manual resolution
             ResolutionsListSelectedIndex = ResolutionsList.IndexOf(ResolutionValue);
-            // A value missing from the list, e.g. 1440, gives index -1 and turns manual entry on;
-            // a listed value never turns it back off here.
+            // A value missing from the list, e.g. 1440, gives index -1 and turns manual entry on,
+            // showing that value (none for the unset 0); a listed value never turns it back off here.
             if (ResolutionsListSelectedIndex <= -1)
             {
                 ManualResolutionChecked = true;
+                ManualResolutionValue = ResolutionValue == 0 ? string.Empty : ResolutionValue.ToString();
             }
         }
 
