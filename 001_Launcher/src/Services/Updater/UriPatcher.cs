@@ -577,14 +577,10 @@ namespace UriPatcher
                 {
                     foreach (var fileInformation in current.FileList)
                     {
+                        // A file completed in this run keeps its new entry.
                         if (!manifest.FileList.ContainsKey(fileInformation.Value.FilePathAndNameLocal))
                         {
                             manifest.FileList.Add(fileInformation.Value.FilePathAndNameLocal, fileInformation.Value);
-                        }
-                        else
-                        {
-                            // A file completed in this run keeps its new entry.
-                            continue;
                         }
                     }
                 }
