@@ -279,10 +279,10 @@ namespace Common.MirDatabase
         /// </summary>
         public UserItem Clone(ItemData baseItem)
         {
-            var result = new UserItem(baseItem)
+            return new UserItem(baseItem)
             {
                 Id = Id,
-                BaseItemId = BaseItemId == Guid.Empty ? BaseItemId : BaseItemId,
+                BaseItemId = BaseItemId,
                 CurrentDura = CurrentDura,
                 MaxDura = MaxDura,
                 Count = Count,
@@ -327,8 +327,6 @@ namespace Common.MirDatabase
                 RentalInformation = RentalInformation,
                 Description = Description
             };
-
-            return result;
         }
 
         /// <summary>
@@ -371,11 +369,11 @@ namespace Common.MirDatabase
                 && item.Freezing == Freezing
                 && item.PoisonAttack == PoisonAttack
                 && item.Slots == Slots
-                && (object)item.Awake == (object)Awake
+                && item.Awake == Awake
                 && item.RefinedValue == RefinedValue
                 && item.RefineAdded == RefineAdded
                 && item.ExpiryDate == ExpiryDate
-                && (object)item.RentalInformation == (object)RentalInformation
+                && item.RentalInformation == RentalInformation
                 && item.Description == Description
                 && item.IncreaseDamage == IncreaseDamage
                 && item.DecreaseDamage == DecreaseDamage

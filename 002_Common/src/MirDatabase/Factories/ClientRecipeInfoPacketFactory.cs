@@ -26,13 +26,11 @@ namespace Common.MirDatabase.Factories
             var ingredients = new List<UserItem>();
             for (var i = 0; i < count; i++) ingredients.Add(_userItemFactory.FromReader(reader));
 
-            var info = new ClientRecipeInfo
+            return new ClientRecipeInfo
             {
                 Item = item,
                 Ingredients = ingredients
             };
-
-            return info;
         }
 
         public void ToWriter(ClientRecipeInfo entity, BinaryWriter writer)

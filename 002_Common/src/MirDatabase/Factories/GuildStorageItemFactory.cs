@@ -29,10 +29,10 @@ namespace Common.MirDatabase.Factories
             };
         }
 
-        public void ToWriter(GuildStorageItem guildStoreageItem, BinaryWriter writer)
+        public void ToWriter(GuildStorageItem guildStorageItem, BinaryWriter writer)
         {
-            _userItemFactory.ToWriter(guildStoreageItem.Item, writer);
-            writer.Write(((Guid)guildStoreageItem.CharacterId).ToByteArray());
+            _userItemFactory.ToWriter(guildStorageItem.Item, writer);
+            writer.Write(((Guid)guildStorageItem.CharacterId).ToByteArray());
         }
     }
 }

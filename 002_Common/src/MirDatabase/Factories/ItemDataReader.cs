@@ -83,7 +83,7 @@ public class ItemDataReader : IPacketFactory<ItemData>
         var levelBased = version >= 20 && (flags & 0x08) == 0x08;
         var canMine = version >= 20 && (flags & 0x10) == 0x10;
         // Bit 0x20 is honoured only from version 77, so the bit is ignored in older files.
-        var globalDropNotify = version >= 20 && version >= 77 && (flags & 0x20) == 0x20;
+        var globalDropNotify = version >= 77 && (flags & 0x20) == 0x20;
 
         var maxAcRate = version >= 20 ? reader.ReadByte() : (byte) 0;
         var maxMacRate = version >= 20 ? reader.ReadByte() : (byte) 0;
@@ -127,7 +127,7 @@ public class ItemDataReader : IPacketFactory<ItemData>
         var canAwakening = version >= 41 && reader.ReadBoolean();
         // A presence flag precedes the tooltip string. When the flag is false, or the file is
         // older than 41, the result is "" rather than null.
-        var toolTip = version >= 41 && (reader.ReadBoolean() && version >= 41) ? reader.ReadString() : "";
+        var toolTip = version >= 41 && reader.ReadBoolean() ? reader.ReadString() : "";
         // In files before version 70, rings with any special mode gain NoWeddingRing, on top of
         // the bits already read.
         if (version < 70 && type == ItemType.Ring && unique != SpecialItemMode.None)

@@ -16,12 +16,11 @@ namespace Common.MirDatabase.Factories
         /// </summary>
         public static PacketNg FromValue<T>(T value)
         {
-            var message = new PacketNg
+            return new PacketNg
             {
                 Type = typeof(T),
                 Value = JToken.FromObject(value)
             };
-            return message;
         }
 
         public static string Serialize(PacketNg message)

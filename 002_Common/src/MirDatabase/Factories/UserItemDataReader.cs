@@ -93,12 +93,12 @@ namespace Common.MirDatabase.Factories
 
             // The presence flag is read only from version 65, and when it is false no ExpireInfo
             // bytes follow. Only the ExpiryDate is kept.
-            var expireInfo = version >= 65 && reader.ReadBoolean() && version >= 65
+            var expireInfo = version >= 65 && reader.ReadBoolean()
                 ? new ExpireInfo(reader, version, customVersion)
                 : null;
 
             // Same presence-flag pattern, from version 76.
-            var rentalInformation = version >= 76 && reader.ReadBoolean() && version >= 76
+            var rentalInformation = version >= 76 && reader.ReadBoolean()
                 ? new RentalInformation(reader, version, customVersion)
                 : null;
 
@@ -110,7 +110,7 @@ namespace Common.MirDatabase.Factories
             var leech = reader.ReadByte();
 
 
-            var data = new UserItem
+            return new UserItem
             {
                 Id = id,
                 BaseItemId = baseItemId,
@@ -155,9 +155,6 @@ namespace Common.MirDatabase.Factories
                 DecreaseDamagePercent = decrDmgPercent,
                 Leech = leech
             };
-
-
-            return data;
         }
 
         public void ToWriter(UserItem data, BinaryWriter writer)
