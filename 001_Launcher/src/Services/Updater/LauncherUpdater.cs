@@ -37,8 +37,8 @@ namespace Launcher.Services.Updater
             // The appended separator makes _directory end in one, so the concatenation below names
             // a subfolder.
             _directory = Path.GetFullPath($"{AppDomain.CurrentDomain.BaseDirectory}{Path.DirectorySeparatorChar}");
-            var writeStreamToDisk = new WriteStreamToFolder(_directory + "updateTemp");
-            _patcher = new UriPatcher.UriPatcher(patchSource, fallbackPatchSources, _directory, writeStreamToDisk, false, true);
+            var writeStreamToFolder = new WriteStreamToFolder(_directory + "updateTemp");
+            _patcher = new UriPatcher.UriPatcher(patchSource, fallbackPatchSources, _directory, writeStreamToFolder, false, true);
 
             _patcher.ProgressEvent += (sender, e) =>
             {

@@ -13,7 +13,7 @@ namespace Launcher.Services.Updater
         private double _speed;
         private long _totalReceived;
         private readonly List<int> _timeStack;
-        private readonly List<long> _byteRemainingStack;
+        private readonly List<long> _byteDeltaStack;
         private long _totalBytesToReceive;
         private int _sampleSize;
 
@@ -41,7 +41,7 @@ namespace Launcher.Services.Updater
             // sampleSize must be nonzero, or the modulus below throws DivideByZeroException.
             _sampleSize = Math.Abs(sampleSize);
             _timeStack = new List<int>();
-            _byteRemainingStack = new List<long>();
+            _byteDeltaStack = new List<long>();
         }
 
         /// <summary>
@@ -52,23 +52,23 @@ namespace Launcher.Services.Updater
         {
             _counter = 0;
             _timeStack.Clear();
-            _byteRemainingStack.Clear();
+            _byteDeltaStack.Clear();
         }
 
         public void AddSnapshot(long totalBytesReceived, long totalBytesToReceive)
         {
             _totalBytesToReceive = totalBytesToReceive;
-            long byteRemaining;
+            long byteDelta;
 
             // While _totalReceived is 0, all bytes received so far count as this snapshot's delta.
             if (_totalReceived == 0)
             {
                 _totalReceived = totalBytesReceived;
-                byteRemaining = totalBytesReceived;
+                byteDelta = totalBytesReceived;
             }
             else
             {
-                byteRemaining = totalBytesReceived - _totalReceived;
+                byteDelta = totalBytesReceived - _totalReceived;
             }
 
             // The lists grow until full, then positions wrap. With 50 samples, the 51st snapshot
@@ -76,23 +76,23 @@ namespace Launcher.Services.Updater
             if (_counter < _sampleSize)
             {
                 _timeStack.Add(0);
-                _byteRemainingStack.Add(0);
+                _byteDeltaStack.Add(0);
             }
 
             int position = _counter++ % _sampleSize;
             _timeStack[position] = (int)DateTime.Now.Subtract(_lastProgressChange).TotalMilliseconds;
-            _byteRemainingStack[position] = byteRemaining;
+            _byteDeltaStack[position] = byteDelta;
 
             double timeAvg = _timeStack.Average();
-            double byteCountAvg = _byteRemainingStack.Average();
+            double byteCountAvg = _byteDeltaStack.Average();
             // If every recorded interval is 0 ms, this gives infinity or NaN rather than throwing.
             _speed = byteCountAvg / timeAvg;
 
             // Remaining bytes divided by average bytes per snapshot gives the snapshots left. For
             // example, 10,000 bytes left at 1,000 bytes per 200 ms is 10 × 200 = 2,000 ms, or 2 s.
-            double bitRemaining = (double)(_totalBytesToReceive - totalBytesReceived) / byteCountAvg;
-            double remainingMillSeconds = timeAvg * bitRemaining;
-            RemainingTime = remainingMillSeconds / 1000.0;
+            double snapshotsRemaining = (double)(_totalBytesToReceive - totalBytesReceived) / byteCountAvg;
+            double remainingMilliseconds = timeAvg * snapshotsRemaining;
+            RemainingTime = remainingMilliseconds / 1000.0;
 
             _totalReceived = totalBytesReceived;
             _lastProgressChange = DateTime.Now;

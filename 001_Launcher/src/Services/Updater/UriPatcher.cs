@@ -192,10 +192,9 @@ namespace UriPatcher
             }
 
 
-            using (var sr = File.OpenText(manifestFilePath ?? ""))
+            using (var sr = File.OpenText(manifestFilePath))
             {
-                var data = new JsonSerializer().Deserialize(sr, typeof(PatchManifest)) as PatchManifest;
-                return data;
+                return new JsonSerializer().Deserialize(sr, typeof(PatchManifest)) as PatchManifest;
             }
         }
 
@@ -309,7 +308,7 @@ namespace UriPatcher
 
                     Download(file, (totalFileSize, totalBytesDownloaded, progressPercentage) =>
                     {
-                        var totalDownloadedBytes = totalDownloaded + (long)totalBytesDownloaded;
+                        var totalDownloadedBytes = totalDownloaded + totalBytesDownloaded;
                         
                         totalDownloadCalc.AddSnapshot(totalDownloadedBytes, totalBytesToDownload);
 
@@ -324,15 +323,7 @@ namespace UriPatcher
                 }
             }, cancellationToken);
 
-            try
-            {
-                await task;
-            }
-            catch
-            {
-                throw;
-            }
-
+            await task;
 
             FinishUpdate();
         }
@@ -375,14 +366,7 @@ namespace UriPatcher
         {
             foreach (var file in updateInformation.FilesToDelete)
             {
-                try
-                {
-                    File.Delete(file.FilePathAndNameLocal);
-                }
-                catch (Exception e)
-                {
-                    throw;
-                }
+                File.Delete(file.FilePathAndNameLocal);
             }
         }
 
@@ -453,12 +437,12 @@ namespace UriPatcher
                     FireProgressEvent();
                 }
             }
-            catch (TaskCanceledException e)
+            catch (TaskCanceledException)
             {
                 //User cancelled update, save manifest so it doesn't download the files again.
                 SaveCurrentManifest(_completedFiles);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 SaveCurrentManifest(_completedFiles);
                 throw;
@@ -510,20 +494,12 @@ namespace UriPatcher
                 GC.Collect();
             }
 
-            try
-            {
-                _completedFiles.Add(info);
-            }
-            catch (Exception e)
-            {
-                throw e;
-            }
+            _completedFiles.Add(info);
         }
 
         private void OnMemoryStreamDownloadComplete(FileInformation info, string fileNameLocal, MemoryStream dlStream, CancellationToken cancellationToken)
         {
-            var stream = dlStream;
-            var buffer = stream.ToArray();
+            var buffer = dlStream.ToArray();
 
             var fileType = new FileTypeChecker().GetFileType(buffer);
 
@@ -531,7 +507,7 @@ namespace UriPatcher
             {
                 _progressData.CurrentTask = "Extracting file...";
 
-                var extract = new SevenZipExtract(stream);
+                var extract = new SevenZipExtract(dlStream);
                 extract.OnExtractProgress += (sender, args) =>
                 {
                     _progressData.CurrentFilePercentage = ((PercentDoneEventArgs) args).PercentDone;
@@ -545,7 +521,7 @@ namespace UriPatcher
                 buffer = returnStream.ToArray();
                 fileNameLocal = fileNameLocal.Replace("/", "\\");
 
-                stream.Dispose();
+                dlStream.Dispose();
                 returnStream.Dispose();
 
                 //Attempt to collect garbage since we downloaded files and extracted them...
@@ -554,45 +530,31 @@ namespace UriPatcher
                 GC.Collect();
             }
 
-            try
-            {
-                _writeStream.Write(new MemoryStream(buffer), fileNameLocal);
+            _writeStream.Write(new MemoryStream(buffer), fileNameLocal);
 
-                _completedFiles.Add(info);
-            }
-            catch (Exception e)
-            {
-                throw e;
-            }
+            _completedFiles.Add(info);
         }
 
         private void SaveCurrentManifest(IEnumerable<FileInformation> completedFiles)
         {
-            try
-            {
-                var manifest = new ManifestFactory().Create(completedFiles);
-                var current = GetLocalManifestFile(_baseDirectory);
+            var manifest = new ManifestFactory().Create(completedFiles);
+            var current = GetLocalManifestFile(_baseDirectory);
 
-                if (current != null)
+            if (current != null)
+            {
+                foreach (var fileInformation in current.FileList)
                 {
-                    foreach (var fileInformation in current.FileList)
+                    // A file completed in this run keeps its new entry.
+                    if (!manifest.FileList.ContainsKey(fileInformation.Value.FilePathAndNameLocal))
                     {
-                        // A file completed in this run keeps its new entry.
-                        if (!manifest.FileList.ContainsKey(fileInformation.Value.FilePathAndNameLocal))
-                        {
-                            manifest.FileList.Add(fileInformation.Value.FilePathAndNameLocal, fileInformation.Value);
-                        }
+                        manifest.FileList.Add(fileInformation.Value.FilePathAndNameLocal, fileInformation.Value);
                     }
                 }
-
-                var manifestBytes = GetSerializedFileBytes(manifest);
-
-                _writeStream.Write(new MemoryStream(manifestBytes), "manifest.json");
             }
-            catch (Exception e)
-            {
-                throw;
-            }
+
+            var manifestBytes = GetSerializedFileBytes(manifest);
+
+            _writeStream.Write(new MemoryStream(manifestBytes), "manifest.json");
         }
 
         /// <summary>
@@ -606,11 +568,9 @@ namespace UriPatcher
 
             using (var client = new WebClient())
             {
-                var netCredentials = new NetworkCredential(patchSource.UserName, patchSource.Password);
-                client.Credentials = netCredentials;
+                client.Credentials = new NetworkCredential(patchSource.UserName, patchSource.Password);
 
-                var listFileData = client.DownloadData(host + fileName);
-                return listFileData;
+                return client.DownloadData(host + fileName);
             }
         }
 
@@ -632,7 +592,7 @@ namespace UriPatcher
                 FireProgressEvent();
 
                 var blacklistedFileHandler =
-                    new ManifestFactory((new List<string> { "debug.log", "errors.txt" }));
+                    new ManifestFactory(new List<string> { "debug.log", "errors.txt" });
 
                 var manifest = blacklistedFileHandler.Create(_baseDirectory, (current, total, name) =>
                 {
