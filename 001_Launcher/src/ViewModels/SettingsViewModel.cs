@@ -15,8 +15,6 @@ namespace Launcher.ViewModels
     /// </summary>
     public class SettingsViewModel : INotifyPropertyChanged
     {
-        #region POST REFACTOR
-
         private SettingsModel _model;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -252,6 +250,5 @@ namespace Launcher.ViewModels
 			// An empty string means the path passed both checks.
 			InstallPathError = "";
 		}
-		#endregion
 	}
 }
